@@ -1,0 +1,7 @@
+namespace Chronicle.Services
+{
+    public interface IErrorLoggingService
+    {
+        Task LogError(Exception exception, string userId, string? path);
+    }
+}

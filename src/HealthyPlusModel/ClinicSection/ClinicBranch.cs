@@ -1,0 +1,9 @@
+namespace HealthyPlusModel.ClinicSection
+{
+    public class ClinicBranch
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string? Code { get; set; }
+    }
+}
