@@ -96,7 +96,7 @@ namespace HealthyPlusChat.Tests
         }
 
         [Fact]
-        public async Task Send_StoresThePushesToTheRecipientsHubAndRefusesAManagerSender()
+        public async Task Send_StoresAndPushesToTheRecipientsHubAndRefusesAManagerSender()
         {
             Add(Clinic(14, true),
                 new ClinicUser { Id = "u14", ClinicId = 14, Name = "Sara" },
