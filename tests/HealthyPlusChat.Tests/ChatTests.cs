@@ -105,6 +105,7 @@ namespace HealthyPlusChat.Tests
             await using var hub = Hub(14, "d14", DoctorServer, "phone");
             hub.On<JsonElement>("HealthyPlusChat", pushed.SetResult);
             await hub.StartAsync();
+            Assert.True(await WaitFor(db => db.HubConnections.Any(c => c.UserId == "d14")));
 
             var response = await Client(14, "u14", ClinicServer).PostAsJsonAsync("/Chat/Message/Send", new { toUserId = "d14", text = "hello" });
             var managerResponse = await Client(14, "m14", "HealthyPlusMangerServer").PostAsJsonAsync("/Chat/Message/Send", new { toUserId = "d14", text = "hi" });
@@ -143,13 +144,12 @@ namespace HealthyPlusChat.Tests
             var hub = Hub(17, "u17", ClinicServer, "tablet-1");
 
             await hub.StartAsync();
+            Assert.True(await WaitFor(db => db.HubConnections.Any(c => c.ClinicId == 17)));
             var stored = Assert.Single(Query(db => db.HubConnections.Where(c => c.ClinicId == 17).ToList()));
             Assert.Equal((hub.ConnectionId, "tablet-1", "u17", IssuerTypeEnum.Clinic), (stored.ConnectionId, stored.DeviceId, stored.UserId, stored.Issuer));
             await hub.DisposeAsync();
 
-            for (var i = 0; i < 50 && Query(db => db.HubConnections.Any(c => c.ClinicId == 17)); i++)
-                await Task.Delay(100);
-            Assert.False(Query(db => db.HubConnections.Any(c => c.ClinicId == 17)));
+            Assert.True(await WaitFor(db => !db.HubConnections.Any(c => c.ClinicId == 17)));
         }
 
         private static ClinicConfig Clinic(int clinicId, bool enableChat) =>
@@ -164,6 +164,16 @@ namespace HealthyPlusChat.Tests
         {
             using var scope = _factory.Services.CreateScope();
             return query(scope.ServiceProvider.GetRequiredService<HealthyPlusContext>());
+        }
+
+        /// <summary>
+        /// The hub stores and removes its row after the client's start or stop returns.
+        /// </summary>
+        private async Task<bool> WaitFor(Func<HealthyPlusContext, bool> condition)
+        {
+            for (var i = 0; i < 50 && !Query(condition); i++)
+                await Task.Delay(100);
+            return Query(condition);
         }
 
         private string Token(int clinicId, string userId, string issuer)
