@@ -20,9 +20,11 @@ namespace HealthyPlusChat.Hubs
     public class ChatHub : Hub
     {
         private HealthyPlusContext _context;
-        public ChatHub(HealthyPlusContext db)
+        private IHubContext<ChatHub> _hubContext;
+        public ChatHub(HealthyPlusContext db, IHubContext<ChatHub> hubContext)
         {
             _context = db;
+            _hubContext = hubContext;
         }
 
         public override async Task OnConnectedAsync()
@@ -70,14 +72,16 @@ namespace HealthyPlusChat.Hubs
         }
 
         /// <summary>
-        /// A send that throws counts as a dead connection. Its row is deleted before false is
-        /// returned, so it cannot be matched again.
+        /// A ping that throws, because the connection is gone or gives no answer, counts as a dead
+        /// connection. Its row is deleted before false is returned, so it cannot be matched again.
+        /// The ping goes through the hub context, as a hub's own Clients can't wait for an answer
+        /// inside OnConnectedAsync.
         /// </summary>
         private async Task<bool> IsConnectionActive(HubConnection connection)
         {
             try
             {
-                await Clients.Client(connection.ConnectionId).SendAsync("Ping");
+                await _hubContext.Clients.Client(connection.ConnectionId).InvokeAsync<object>("Ping", Context.ConnectionAborted);
                 return true;
             }
             catch (Exception)

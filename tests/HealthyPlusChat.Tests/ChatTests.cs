@@ -139,12 +139,13 @@ namespace HealthyPlusChat.Tests
         }
 
         [Fact]
-        public async Task ChatHub_StoresTheConnectionAndRemovesItOnDisconnect()
+        public async Task ChatHub_StoresTheConnectionInPlaceOfAGoneOneAndRemovesItOnDisconnect()
         {
-            var hub = Hub(17, "u17", ClinicServer, "tablet-1");
+            Add(new HealthyPlusModel.MessageSection.HubConnection { ClinicId = 17, UserId = "u17", ConnectionId = "gone", DeviceId = "tablet-1" });
+            var hub = Hub(17, "u17", ClinicServer, "tablet-1", "gone");
 
             await hub.StartAsync();
-            Assert.True(await WaitFor(db => db.HubConnections.Any(c => c.ClinicId == 17)));
+            Assert.True(await WaitFor(db => db.HubConnections.Any(c => c.ClinicId == 17 && c.ConnectionId != "gone")));
             var stored = Assert.Single(Query(db => db.HubConnections.Where(c => c.ClinicId == 17).ToList()));
             Assert.Equal((hub.ConnectionId, "tablet-1", "u17", IssuerTypeEnum.Clinic), (stored.ConnectionId, stored.DeviceId, stored.UserId, stored.Issuer));
             await hub.DisposeAsync();
@@ -202,11 +203,12 @@ namespace HealthyPlusChat.Tests
         }
 
         /// <summary>
-        /// The token rides in access_token, as browser SignalR clients send it.
+        /// The token rides in access_token, as browser SignalR clients send it. connectionId is the
+        /// earlier connection that a reconnecting client names.
         /// </summary>
-        private HubConnection Hub(int clinicId, string userId, string issuer, string deviceId) =>
+        private HubConnection Hub(int clinicId, string userId, string issuer, string deviceId, string connectionId = "") =>
             new HubConnectionBuilder()
-                .WithUrl(new Uri(_factory.Server.BaseAddress, $"chatHub?deviceId={deviceId}&access_token={Token(clinicId, userId, issuer)}"), options =>
+                .WithUrl(new Uri(_factory.Server.BaseAddress, $"chatHub?deviceId={deviceId}&connectionId={connectionId}&access_token={Token(clinicId, userId, issuer)}"), options =>
                 {
                     options.Transports = HttpTransportType.LongPolling;
                     options.HttpMessageHandlerFactory = _ => _factory.Server.CreateHandler();
