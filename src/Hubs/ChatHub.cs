@@ -8,6 +8,7 @@ using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Claims;
 using System.Threading.Tasks;
 
 namespace HealthyPlusChat.Hubs
@@ -126,10 +127,7 @@ namespace HealthyPlusChat.Hubs
 
         private static string GetUserId(HttpContext context)
         {
-            // This is the full claim URI that ClaimTypes.NameIdentifier holds, as used in
-            // ApiBaseController.
-            var nameClaim = "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier";
-            string userId = context.User.FindFirst(nameClaim)?.Value;
+            string userId = context.User.FindFirst(ClaimTypes.NameIdentifier)?.Value;
 
             if (!string.IsNullOrEmpty(userId))
             {
