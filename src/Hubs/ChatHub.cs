@@ -35,8 +35,8 @@ namespace HealthyPlusChat.Hubs
             var userId = GetUserId(context);
             var clinicId = GetClinicId(context);
 
-            string deviceId = (string)context.Request.Query["deviceId"];
-            string connectionId = (string)context.Request.Query["connectionId"];
+            string deviceId = context.Request.Query["deviceId"];
+            string connectionId = context.Request.Query["connectionId"];
 
             // The lookup uses the client-supplied connectionId and deviceId from the query string,
             // not Context.ConnectionId, so a reconnecting device can be matched to its earlier
@@ -96,7 +96,6 @@ namespace HealthyPlusChat.Hubs
 
         public override async Task OnDisconnectedAsync(Exception exception)
         {
-            var context = Context.GetHttpContext();
             string connectionId = Context.ConnectionId;
 
             // Only the first row with this connection id is removed. Other rows for the same user

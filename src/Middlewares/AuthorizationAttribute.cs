@@ -46,8 +46,7 @@ namespace HealthyPlusChat.Middlewares
         private static int GetClinicId(AuthorizationFilterContext context)
         {
             // A missing or non-numeric ClinicId claim throws rather than forbidding.
-            var IsParsed = int.TryParse(context.HttpContext.User.FindFirst("ClinicId")?.Value, out int ClinicId);
-            if (IsParsed) return ClinicId;
+            if (int.TryParse(context.HttpContext.User.FindFirst("ClinicId")?.Value, out int clinicId)) return clinicId;
             throw new System.Exception("Error In Read ClinicId From Token");
         }
     }
