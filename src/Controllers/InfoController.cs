@@ -30,8 +30,8 @@ namespace HealthyPlusChat.Controllers
 
             // The builder throws on a malformed connection string. A null string yields an empty
             // InitialCatalog.
-            var connectionProvider = new SqlConnectionStringBuilder(connectionString);
-            var database = connectionProvider.InitialCatalog;
+            var connectionStringBuilder = new SqlConnectionStringBuilder(connectionString);
+            var database = connectionStringBuilder.InitialCatalog;
 
             // The two environment variables are null when unset, so those fields come out null.
             return Ok(new { database = database, domain = Environment.GetEnvironmentVariable("APP_POOL_ID"), machine = Environment.GetEnvironmentVariable("COMPUTERNAME") });
