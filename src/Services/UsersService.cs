@@ -128,7 +128,7 @@ namespace HealthyPlusChat.Services
                     Role = "ClinicUser",
                     Branches = s.ClinicUserClinicBranch.Select(m => new { m.ClinicBranch.Name, m.ClinicBranch.Code })
                 }).FirstOrDefaultAsync()
-            ?? throw new Exception($"Clinic User Not Found");
+            ?? throw new Exception("Clinic User Not Found");
         }
 
         private async Task<object?> GetDoctorUserInfo(int clinicId, string userId)
@@ -137,7 +137,7 @@ namespace HealthyPlusChat.Services
                 .Include(s => s.Doctor)
                 .Where(s => s.ClinicId == clinicId && s.Id == userId && s.IsDeleted == false)
                 .Select(s => new { s.Doctor.Name, s.Id, s.Doctor.GenderId, s.Doctor.Notes, s.Photo, Role = "DoctorUser" })
-                .FirstOrDefaultAsync() ?? throw new Exception($"Doctor User Not Found");
+                .FirstOrDefaultAsync() ?? throw new Exception("Doctor User Not Found");
         }
         #endregion
     }
